@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+
+namespace SWFTools
+{
+    public class FillStyleArray
+    {
+        public ushort count;
+        public List<FillStyle> fillStyle = new List<FillStyle>();
+
+        public FillStyleArray(SWFReader swf, ushort tagId)
+        {
+            // A count byte of 0xff means a 16-bit count follows, except in tag 2, where 0xff is
+            // taken literally.
+            count = (ushort)swf.ReadUI8();
+
+            if (tagId != 2)
+            {
+                if (count == 0xff)
+                {
+                    count = swf.ReadUI16();
+                }
+            }
+
+            Program.OutputLine("Fill styles : {0}", count);
+
+            for (ushort index = 0; index < count; index++)
+            {
+                fillStyle.Add(new FillStyle(swf, tagId));
+            }
+        }
+    }
+}

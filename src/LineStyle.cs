@@ -1,0 +1,64 @@
+namespace SWFTools
+{
+    /// <summary>
+    /// For tag 46, both the start and end width and colour are read. Tag 32 reads RGBA; other tags
+    /// read RGB.
+    /// </summary>
+    public class LineStyle
+    {
+        public ushort width;
+        public ushort widthMorph;
+        public RGBA color;
+        public RGBA colorMorph;
+
+        public LineStyle(SWFReader swf, ushort tagId)
+        {
+            width = swf.ReadUI16();
+
+            Program.OutputLine("Line width  : {0}", width);
+
+            if (tagId == 46)
+            {
+                widthMorph = swf.ReadUI16();
+                Program.OutputLine("Width morph : {0}", widthMorph);
+
+                color = new RGBA(swf, tagId, true);
+                colorMorph = new RGBA(swf, tagId, true);
+            }
+            else if (tagId == 32)
+            {
+                color = new RGBA(swf, tagId, true);
+            }
+            else
+            {
+                color = new RGBA(swf, tagId, false);
+            }
+        }
+
+        /// <summary>
+        /// Linear blend where 0 gives color and 65535 gives colorMorph. Integer division truncates,
+        /// e.g. Red 0 to 255 at 32768 gives 127.
+        /// </summary>
+        public RGBA GetMorphColor(ushort morphPosition)
+        {
+            RGBA morphColor = new RGBA();
+
+            // colorMorph is set only by tag 46, so a line style from any other tag has no end
+            // colour to blend.
+            morphColor.Red = (byte)((int)color.Red + ((int)colorMorph.Red - (int)color.Red) * morphPosition / 65535);
+            morphColor.Green = (byte)((int)color.Green + ((int)colorMorph.Green - (int)color.Green) * morphPosition / 65535);
+            morphColor.Blue = (byte)((int)color.Blue + ((int)colorMorph.Blue - (int)color.Blue) * morphPosition / 65535);
+            morphColor.Alpha = (byte)((int)color.Alpha + ((int)colorMorph.Alpha - (int)color.Alpha) * morphPosition / 65535);
+
+            return morphColor;
+        }
+
+        /// <summary>
+        /// Same truncating blend, e.g. width 20 to 40 at 32768 gives 30.
+        /// </summary>
+        public ushort GetMorphWidth(ushort morphPosition)
+        {
+            return (ushort)((int)width + ((int)widthMorph - (int)width) * morphPosition / 65535);
+        }
+    }
+}
