@@ -183,8 +183,8 @@ namespace SWFTools
 
         /// <summary>
         /// Wireframe mode ignores the styles and uses the Settings brushes and thickness.
-        /// fillOverride replaces only solid colours; other fill types ignore it. Fill types not
-        /// tested below leave Fill unset.
+        /// fillOverride replaces only solid colours; other fill types ignore it. Solid, gradient
+        /// and bitmap fills are drawn; any other fill type leaves Fill unset.
         /// </summary>
         public Path GetWpfPath(ColorTransform colorTransform, bool isMorphed, ushort morphPosition, double scale, int moveX, int moveY, RGBA fillOverride, bool wireframeMode)
         {
@@ -211,7 +211,8 @@ namespace SWFTools
                             }
                         }
                     }
-                    else if (fillStyle.type == FillStyleType.RadialGradient ||
+                    else if (fillStyle.type == FillStyleType.LinearGradient ||
+                        fillStyle.type == FillStyleType.RadialGradient ||
                         fillStyle.type == FillStyleType.FocalRadialGradient)
                     {
                         path.Fill = fillStyle.GetGradientAsWpf(colorTransform, isMorphed, morphPosition);

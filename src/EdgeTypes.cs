@@ -1,0 +1,8 @@
+namespace SWFTools
+{
+    public enum EdgeTypes
+    {
+        Straight,
+        Curved
+    }
+}
