@@ -109,6 +109,7 @@ namespace SWFTools
                     case TagType.DefineShape2:
                     case TagType.DefineShape3:
                     case TagType.DefineShape4:
+                    case TagType.DefineMorphShape:
                         tag = new DefineShape(swf, tagId);
                         break;
                     case TagType.PlaceObject:

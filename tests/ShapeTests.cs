@@ -7,12 +7,17 @@ namespace SWFTools.Tests
     public class ShapeTests
     {
         /// <summary>
-        /// Edge type, start, end, control point and style kind of a segment, on one line.
+        /// Edge type, start, end and control point of a segment, on one line.
         /// </summary>
+        private static string Points(LineSegment segment)
+        {
+            return string.Format("{0} {1},{2}>{3},{4} c{5},{6}", segment.edgeType, segment.x1, segment.y1,
+                segment.x2, segment.y2, segment.controlX, segment.controlY);
+        }
+
         private static string Describe(LineSegment segment)
         {
-            return string.Format("{0} {1},{2}>{3},{4} c{5},{6} {7}", segment.edgeType, segment.x1, segment.y1,
-                segment.x2, segment.y2, segment.controlX, segment.controlY, segment.edgeFillType);
+            return Points(segment) + " " + segment.edgeFillType;
         }
 
         [Fact]
@@ -73,6 +78,45 @@ namespace SWFTools.Tests
         {
             Assert.Equal(1u, swf.ReadUB(1));
             return new ShapeRecordEdge(swf, fillStyle1, fillStyle0, lineStyle);
+        }
+
+        [Fact]
+        public void MorphShapeEdgesPairByIndexAndOrientation()
+        {
+            SWFReader swf = new Bits()
+                .UI8(1, 0x00, 255, 0, 0, 255, 0, 255, 0, 128)
+                .UI8(1).UI16(20).UI16(40).UI8(0, 0, 0, 255, 9, 9, 9, 255)
+                .UI8(0x11)
+                // move to 10,20 with fill 0 and line 1; right by 100, down by 50
+                .UB(0, 1).UB(0x0b, 5).UB(6, 5).UB(10, 6).UB(20, 6).UB(1, 1).UB(1, 1)
+                .UB(1, 1).UB(1, 1).UB(6, 4).UB(1, 1).UB(100, 8).UB(0, 8)
+                .UB(1, 1).UB(1, 1).UB(6, 4).UB(0, 1).UB(1, 1).UB(50, 8)
+                .UB(0, 6)
+                .UI8(0x00)
+                // move to 20,40; curved: control +50,-20, anchor +50,+20; down by 60
+                .UB(0, 1).UB(0x01, 5).UB(7, 5).UB(20, 7).UB(40, 7)
+                .UB(1, 1).UB(0, 1).UB(6, 4).UB(50, 8).UB(-20, 8).UB(50, 8).UB(20, 8)
+                .UB(1, 1).UB(1, 1).UB(6, 4).UB(0, 1).UB(1, 1).UB(60, 8)
+                .UB(0, 6)
+                .UI8(99)
+                .Reader();
+
+            MorphShapeWithStyle morphShape = new MorphShapeWithStyle(swf, TagType.DefineMorphShape);
+            List<LineSegment> morphLines = new List<LineSegment>();
+            ShapeTools.OptimizeLines(morphShape.shapeRecordsMorph, true, morphLines);
+            List<LineSegment> lines = new List<LineSegment>();
+            ShapeTools.OptimizeLines(morphShape.shapeRecords, false, lines, morphLines);
+
+            Assert.Equal(4, morphShape.shapeRecords.Count);
+            Assert.Equal(4, morphShape.shapeRecordsMorph.Count);
+            Assert.Equal(0, morphShape.stylesCount.fillBitsCount);
+            Assert.Equal(99, swf.ReadUI8());
+            Assert.Equal(new[] {
+                "Straight 110,20>10,20 c60,20 FillStyle0 / Curved 120,40>20,40 c70,20",
+                "Straight 10,20>110,20 c60,20 LineStyle / Curved 20,40>120,40 c70,20",
+                "Straight 110,70>110,20 c110,45 FillStyle0 / Straight 120,100>120,40 c120,70",
+                "Straight 110,20>110,70 c110,45 LineStyle / Straight 120,40>120,100 c120,70" },
+                lines.Select(line => Describe(line) + " / " + Points(line.lineSegmentMorph)));
         }
     }
 }
