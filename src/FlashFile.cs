@@ -120,10 +120,9 @@ namespace SWFTools
 
             Rectangle r = new Rectangle(swf);
 
-            // Only the maxima are used, so a rectangle with a non-zero minimum gives a size that
-            // is too large. Values are in twips, at 20 per pixel, e.g. 11000 gives 550.
-            frameWidth = r.XMax;
-            frameHeight = r.YMax;
+            // Values are in twips, at 20 per pixel, e.g. 11000 gives 550.
+            frameWidth = r.XMax - r.XMin;
+            frameHeight = r.YMax - r.YMin;
 
             Program.OutputLine("Frame width : {0} ({1} pixels)", frameWidth, frameWidth / 20);
             Program.OutputLine("Frame height: {0} ({1} pixels)", frameHeight, frameHeight / 20);
@@ -131,13 +130,10 @@ namespace SWFTools
             displayList.stageWidth = (uint)frameWidth / 20;
             displayList.stageHeight = (uint)frameHeight / 20;
 
-            // The frame rate is 8.8 fixed point with the low byte first. It is built as the text
-            // "high.low", so low byte 128 gives ".128", not .5.
+            // The frame rate is 8.8 fixed point with the low byte first, so low byte 128 gives .5.
             ushort frameRateLowByte = swf.ReadUI8(); 
             ushort frameRateHighByte = swf.ReadUI8();
-            // The culture is fixed so that "." parses as the decimal separator in any locale.
-            CultureInfo usCulture = CultureInfo.CreateSpecificCulture("en-US");
-            frameRate = Convert.ToSingle(String.Format(usCulture, "{0}.{1}", frameRateHighByte, frameRateLowByte), usCulture);
+            frameRate = frameRateHighByte + frameRateLowByte / 256f;
 
             Program.OutputLine("Frame rate  : {0} fps", FrameRate);
 

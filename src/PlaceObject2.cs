@@ -103,12 +103,8 @@ namespace SWFTools
           name = "_" + name;
         }
 
-        // Spaces become underscores; a space at index 0 is left in place because the test needs an
-        // index above zero.
-        if (name.IndexOf(" ") > 0)
-        {
-          name = name.Replace(" ", "_");
-        }
+        // Spaces become underscores.
+        name = name.Replace(" ", "_");
 
         Program.OutputLine("Name             : {0}", name);
       }
