@@ -32,14 +32,15 @@ namespace SWFTools
 						this.colorMorph = new RGBA(swf, tagId, true);
 					}
 					else
-						if (tagId == 32) // A DefineShape3 tag
+						if (tagId == 32 || tagId == 83) // A DefineShape3 or DefineShape4 tag
 							this.color = new RGBA(swf, tagId, true);
 						else
 							this.color = new RGBA(swf, tagId, false);
 					break;
 				case 0x10: // gradient fill (linear)
 				case 0x12: // gradient fill (radial)
-					Program.OutputLine("Fill type   : {0} gradient", type == 0x10 ? "Linear" : "Radial");
+				case 0x13: // gradient fill (focal radial)
+					Program.OutputLine("Fill type   : {0} gradient", type == 0x10 ? "Linear" : type == 0x12 ? "Radial" : "Focal radial");
 					gradientMatrix = new Matrix(swf);
 					if (tagId == 46)
 						this.gradientMatrixMorph = new Matrix(swf);

@@ -12,6 +12,7 @@ namespace SWFTools
 	{
     public byte type;
     public byte count;
+    public float focalPoint;
     public List<GradientRecord> gradientRecord =
       new List<GradientRecord>();
 
@@ -21,13 +22,22 @@ namespace SWFTools
 
       Program.OutputLine("-> GRADIENT <-");
 
-      count = swf.ReadUI8();
+      // The spread and interpolation modes take the upper four bits of the count byte.
+      count = (byte)(swf.ReadUI8() & 0x0f);
 
       Program.OutputLine("Count       : {0}", count);
 
       for (int i = 0; i < count; i++)
       {
         gradientRecord.Add(new GradientRecord(swf, tagId));
+      }
+
+      // A focal radial gradient ends with its focal point, 8.8 fixed point from -1 to 1.
+      if (type == 0x13)
+      {
+        focalPoint = swf.ReadSI16() / 256f;
+
+        Program.OutputLine("Focal point : {0}", focalPoint);
       }
 		}
 
@@ -45,7 +55,7 @@ namespace SWFTools
     {
       GradientBrush gradientBrush = null;
 
-      // Only types 16 and 18 give a brush; any other type returns null.
+      // Only types 16, 18 and 19 give a brush; any other type returns null.
       switch (type)
       {
         case 16:
@@ -53,6 +63,7 @@ namespace SWFTools
           break;
 
         case 18:
+        case 19:
           gradientBrush = GetRadialGradientAsWpf(colorTransform, isMorphed, morphPosition);
           break;
       }
@@ -96,7 +107,8 @@ namespace SWFTools
     {
       RadialGradientBrush radialGradientBrush = new RadialGradientBrush();
       radialGradientBrush.MappingMode = BrushMappingMode.Absolute;
-      radialGradientBrush.GradientOrigin = new Point(0, 0);
+      // The focal point moves the origin along the x axis, 0 for a plain radial gradient.
+      radialGradientBrush.GradientOrigin = new Point(focalPoint * 819, 0);
       radialGradientBrush.Center = new Point(0, 0);
       // Radius 819 centred at the origin matches the linear gradient's half-span.
       radialGradientBrush.RadiusX = 819;

@@ -1,8 +1,8 @@
 namespace SWFTools
 {
     /// <summary>
-    /// For tag 46, both the start and end width and colour are read. Tag 32 reads RGBA; other tags
-    /// read RGB.
+    /// For tag 46, both the start and end width and colour are read. Tag 32 reads RGBA; tag 83
+    /// reads a LINESTYLE2, whose colour is RGBA or comes from a fill; other tags read RGB.
     /// </summary>
     public class LineStyle
     {
@@ -10,6 +10,16 @@ namespace SWFTools
         public ushort widthMorph;
         public RGBA color;
         public RGBA colorMorph;
+        public byte startCapStyle;
+        public byte joinStyle;
+        public bool hasFillFlag;
+        public bool noHScaleFlag;
+        public bool noVScaleFlag;
+        public bool pixelHintingFlag;
+        public bool noClose;
+        public byte endCapStyle;
+        public ushort miterLimitFactor;
+        public FillStyle fillType;
 
         public LineStyle(SWFReader swf, ushort tagId)
         {
@@ -28,6 +38,46 @@ namespace SWFTools
             else if (tagId == 32)
             {
                 color = new RGBA(swf, tagId, true);
+            }
+            else if (tagId == 83)
+            {
+                startCapStyle = (byte)swf.ReadUB(2);
+                joinStyle = (byte)swf.ReadUB(2);
+                hasFillFlag = swf.ReadBit();
+                noHScaleFlag = swf.ReadBit();
+                noVScaleFlag = swf.ReadBit();
+                pixelHintingFlag = swf.ReadBit();
+                swf.ReadUB(5);
+                noClose = swf.ReadBit();
+                endCapStyle = (byte)swf.ReadUB(2);
+
+                Program.OutputLine("Start cap   : {0}", startCapStyle);
+                Program.OutputLine("Join style  : {0}", joinStyle);
+                Program.OutputLine("End cap     : {0}", endCapStyle);
+
+                // Join style 2 is a miter join, whose limit is 8.8 fixed point.
+                if (joinStyle == 2)
+                {
+                    miterLimitFactor = swf.ReadUI16();
+                    Program.OutputLine("Miter limit : {0}", miterLimitFactor / 256f);
+                }
+
+                if (hasFillFlag)
+                {
+                    // Strokes are drawn with color, so a filled line takes the fill's solid colour,
+                    // else its first gradient stop's, else black.
+                    fillType = new FillStyle(swf, tagId);
+                    color = fillType.color;
+                    if (color == null)
+                    {
+                        color = fillType.gradient != null && fillType.gradient.count > 0 ?
+                            fillType.gradient.gradientRecord[0].color : new RGBA();
+                    }
+                }
+                else
+                {
+                    color = new RGBA(swf, tagId, true);
+                }
             }
             else
             {

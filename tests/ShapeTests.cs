@@ -118,5 +118,53 @@ namespace SWFTools.Tests
                 "Straight 110,20>110,70 c110,45 LineStyle / Straight 120,40>120,100 c120,70" },
                 lines.Select(line => Describe(line) + " / " + Points(line.lineSegmentMorph)));
         }
+
+        [Fact]
+        public void DefineShape4StylesReadRgbaFillsFocalGradientsAndLineStyle2()
+        {
+            SWFReader swf = new Bits()
+                .UI8(2).UI8(0x00, 10, 20, 30, 40)
+                // focal radial: spread mode 1 above a count of 2, two stops, focal point -0.5
+                .UI8(0x13).IdentityMatrix().UI8(0x42).UI8(0, 1, 2, 3, 4).UI8(255, 5, 6, 7, 8).UI16(0xff80)
+                .UI8(3).UI16(40)
+                .UB(1, 2).UB(2, 2).UB(0, 1).UB(1, 1).UB(0, 1).UB(1, 1).UB(0, 5).UB(1, 1).UB(2, 2)
+                .UI16(0x300).UI8(50, 60, 70, 80)
+                .UI16(60)
+                .UB(0, 2).UB(0, 2).UB(1, 1).UB(0, 1).UB(1, 1).UB(0, 1).UB(0, 5).UB(0, 1).UB(0, 2)
+                .UI8(0x00, 200, 100, 50, 255)
+                .UI16(80).UI8(0x08, 0).UI8(0x10).IdentityMatrix().UI8(1).UI8(0, 7, 7, 7, 7)
+                .UI8(0x21)
+                .UI8(99)
+                .Reader();
+
+            Styles styles = new Styles(swf, TagType.DefineShape4);
+
+            FillStyle solid = styles.fillStyles.fillStyle[0];
+            Assert.Equal(new byte[] { 10, 20, 30, 40 }, new[] { solid.color.Red, solid.color.Green, solid.color.Blue, solid.color.Alpha });
+            Gradient focal = styles.fillStyles.fillStyle[1].gradient;
+            Assert.Equal(FillStyleType.FocalRadialGradient, focal.type);
+            Assert.Equal(2, focal.gradientRecord.Count);
+            Assert.Equal(8, focal.gradientRecord[1].color.Alpha);
+            Assert.Equal(-0.5f, focal.focalPoint);
+
+            LineStyle colored = styles.lineStyles.lineStyle[0];
+            Assert.Equal(40, colored.width);
+            Assert.Equal(new byte[] { 1, 2, 2 }, new[] { colored.startCapStyle, colored.joinStyle, colored.endCapStyle });
+            Assert.Equal(new[] { false, true, false, true, true }, new[] { colored.hasFillFlag, colored.noHScaleFlag,
+                colored.noVScaleFlag, colored.pixelHintingFlag, colored.noClose });
+            Assert.Equal(0x300, colored.miterLimitFactor);
+            Assert.Equal(80, colored.color.Alpha);
+
+            LineStyle filled = styles.lineStyles.lineStyle[1];
+            Assert.Equal(60, filled.width);
+            Assert.True(filled.hasFillFlag && filled.noVScaleFlag);
+            Assert.Same(filled.fillType.color, filled.color);
+            Assert.Equal(200, filled.color.Red);
+            LineStyle gradientFilled = styles.lineStyles.lineStyle[2];
+            Assert.Same(gradientFilled.fillType.gradient.gradientRecord[0].color, gradientFilled.color);
+
+            Assert.Equal(new byte[] { 2, 1 }, new[] { styles.stylesCount.fillBitsCount, styles.stylesCount.lineBitsCount });
+            Assert.Equal(99, swf.ReadUI8());
+        }
     }
 }
