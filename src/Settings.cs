@@ -47,10 +47,26 @@ namespace SWFTools
         // Advanced
         public static int coordinateScaleFactor = 20;
 
-        // Wireframe mode - read only
-        public static SolidColorBrush wireframeFill = null;
-        public static SolidColorBrush wireframeStroke = null;
-        public static double wireframeStrokeThickness = 0;
+        // Wireframe mode - read only, derived from wireframeStrokeColor and wireframeFillOpacity
+        public static SolidColorBrush wireframeFill
+        {
+            get
+            {
+                SolidColorBrush brush = wireframeStroke;
+                brush.Opacity = wireframeFillOpacity / 100.0;
+                return brush;
+            }
+        }
+
+        public static SolidColorBrush wireframeStroke
+        {
+            get { return new SolidColorBrush((Color)ColorConverter.ConvertFromString(wireframeStrokeColor)); }
+        }
+
+        public static double wireframeStrokeThickness
+        {
+            get { return 1; }
+        }
 
         /// <summary>
         /// Builds the output folder and creates each missing level on the way. With
