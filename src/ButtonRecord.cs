@@ -55,15 +55,68 @@ namespace SWFTools
 
             placeMatrix = new Matrix(swf);
 
-            // Only DefineButton2 carries a colour transform, with alpha, and a blend mode.
+            // Only DefineButton2 carries a colour transform, with alpha, a filter list and a
+            // blend mode.
             if (tagId == TagType.DefineButton2)
             {
                 colorTransform = new ColorTransform(swf, tagId);
+
+                if (buttonHasFilterList)
+                {
+                    SkipFilterList(swf);
+                }
 
                 if (buttonHasBlendMode)
                 {
                     blendMode = swf.ReadUI8();
                     Program.OutputLine("BlendMode        : {0}", blendMode);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads past a FILTERLIST, logging the count and each filter's id. Nothing draws
+        /// filters, so their values are not kept.
+        /// </summary>
+        private static void SkipFilterList(SWFReader swf)
+        {
+            byte filterCount = swf.ReadUI8();
+            Program.OutputLine("FilterCount      : {0}", filterCount);
+
+            for (int i = 0; i < filterCount; i++)
+            {
+                byte filterId = swf.ReadUI8();
+                Program.OutputLine("FilterID         : {0}", filterId);
+
+                switch (filterId)
+                {
+                    case 0: // DropShadow
+                        swf.ReadUI8(23);
+                        break;
+                    case 1: // Blur
+                        swf.ReadUI8(9);
+                        break;
+                    case 2: // Glow
+                        swf.ReadUI8(15);
+                        break;
+                    case 3: // Bevel
+                        swf.ReadUI8(27);
+                        break;
+                    case 6: // ColorMatrix
+                        swf.ReadUI8(80);
+                        break;
+                    case 4: // GradientGlow
+                    case 7: // GradientBevel
+                        // RGBA colours, then one ratio byte each, then the fixed fields.
+                        byte numColors = swf.ReadUI8();
+                        swf.ReadUI8(numColors * 5 + 19);
+                        break;
+                    case 5: // Convolution
+                        // Divisor and bias, then MatrixX by MatrixY FLOATs, then colour and flags.
+                        byte matrixX = swf.ReadUI8();
+                        byte matrixY = swf.ReadUI8();
+                        swf.ReadUI8(8 + matrixX * matrixY * 4 + 5);
+                        break;
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip.Compression.Streams;
 using Xunit;
@@ -134,7 +135,7 @@ namespace SWFTools.Tests
         }
 
         [Fact]
-        public void ColorTransformReadsAlphaForPlaceObject2Only()
+        public void ColorTransformReadsAlphaForPlaceObject2ButNotPlaceObject()
         {
             SWFReader swf = new Bits().UB(1, 1).UB(1, 1).UB(9, 4).UB(128, 9).UB(64, 9).UB(32, 9).UB(16, 9)
                 .UB(-10, 9).UB(20, 9).UB(-30, 9).UB(40, 9)
@@ -162,12 +163,18 @@ namespace SWFTools.Tests
                 .UI8(0x21).UI16(6).UI16(2).IdentityMatrix()
                 .Align().UB(1, 1).UB(0, 1).UB(8, 4).UB(1, 8).UB(2, 8).UB(3, 8).UB(-4, 8)
                 .UI8(12)
+                // Filters and blend mode: a Blur, then a GradientGlow of two colours.
+                .UI8(0x31).UI16(7).UI16(3).IdentityMatrix().UI8(0)
+                .UI8(2).UI8(1).UI8(Enumerable.Repeat(0xff, 9).ToArray())
+                .UI8(4, 2).UI8(Enumerable.Repeat(0xff, 10 + 19).ToArray())
+                .UI8(5)
                 .UI8(0)
                 .UI8(99)
                 .Reader();
 
             ButtonRecord plain = new ButtonRecord(swf, TagType.DefineButton);
             ButtonRecord second = new ButtonRecord(swf, TagType.DefineButton2);
+            ButtonRecord filtered = new ButtonRecord(swf, TagType.DefineButton2);
             ButtonRecord end = new ButtonRecord(swf, TagType.DefineButton2);
 
             Assert.True(plain.buttonStateUp && plain.buttonStateOver && plain.buttonStateDown && plain.buttonStateHitTest);
@@ -181,6 +188,10 @@ namespace SWFTools.Tests
             Assert.Equal(2, second.depth);
             Assert.Equal(-4, second.colorTransform.ColorAlphaAdd);
             Assert.Equal(12, second.blendMode);
+
+            Assert.True(filtered.buttonHasFilterList);
+            Assert.Equal(7, filtered.id);
+            Assert.Equal(5, filtered.blendMode);
 
             Assert.False(end.buttonStateUp || end.buttonHasBlendMode);
             Assert.Equal(99, swf.ReadUI8());
