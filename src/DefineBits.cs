@@ -157,7 +157,7 @@ namespace SWFTools
 
 				buffer = new byte[length];
 				CopyBytes(stream, buffer, startingByte, 0, firstMultipleBeginningIndex - startingByte);
-				CopyBytes(stream, buffer, firstMultipleBeginningIndex + 4, firstMultipleBeginningIndex, length - firstMultipleBeginningIndex - 4 - 2);
+				CopyBytes(stream, buffer, firstMultipleBeginningIndex + 4, firstMultipleBeginningIndex - startingByte, length - (firstMultipleBeginningIndex - startingByte));
 			}
 
 			return buffer;

@@ -36,13 +36,13 @@ namespace SWFTools
 
             Program.OutputLine("Advance bits: {0}", advanceBits);
 
-            // The record list ends at a record with all four flags clear; that record is read
-            // and dropped.
+            // The record list ends at the end byte, whose record type bit is clear; that record is
+            // read and dropped. A record may carry glyphs with all four flags clear.
             while (true)
             {
                 TextRecord textRecord = new TextRecord(swf, tagId, glyphBits, advanceBits);
 
-                if (!textRecord.hasFont && !textRecord.hasColor && !textRecord.hasMoveY && !textRecord.hasMoveX)
+                if (!textRecord.textRecordType)
                 {
                     break;
                 }

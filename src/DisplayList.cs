@@ -41,22 +41,24 @@ namespace SWFTools
         }
 
         /// <summary>
-        /// Steps every sprite on this list one frame and then recurses into that sprite's own list,
-        /// so nested sprites advance together.
+        /// Steps every sprite on this list one frame; the sprite's own GetNextFrame then advances
+        /// its list, so nested sprites advance together. A sprite placed at several depths shares
+        /// one timeline and steps once.
         /// </summary>
         public void AdvanceSprites()
         {
+            HashSet<ushort> advanced = new HashSet<ushort>();
+
             foreach (ushort depth in Items.Keys)
             {
                 DisplayItem di = Items[depth];
 
-                if (Dictionary.Items.ContainsKey(di.Id))
+                if (Dictionary.Items.ContainsKey(di.Id) && advanced.Add(di.Id))
                 {
                     if (Dictionary.Items[di.Id].GetType() == typeof(DefineSprite))
                     {
                         DefineSprite ds = Dictionary.Items[di.Id] as DefineSprite;
                         ds.tagProcessor.GetNextFrame(false, true);
-                        ds.DisplayList.AdvanceSprites();
                     }
                 }
             }
@@ -108,10 +110,10 @@ namespace SWFTools
                     // Detect if it's time to pop clipping containers of the stack
                     if (lastDepth.Peek() > 0)
                     {
-                        // An item at or beyond the clip depth ends that mask. The loop keeps
-                        // popping through enclosing masks that also end here and stops at the
-                        // root.
-                        if (depth >= lastDepth.Peek())
+                        // An item beyond the clip depth ends that mask; one at the clip depth is
+                        // still masked. The loop keeps popping through enclosing masks that also
+                        // end here and stops at the root.
+                        if (depth > lastDepth.Peek())
                         {
                             // Pop containers from the stack
 
@@ -120,7 +122,7 @@ namespace SWFTools
                                 canvasStack.Pop();
                                 lastDepth.Pop();
                             }
-                            while (depth >= lastDepth.Peek() && lastDepth.Count > 1);
+                            while (depth > lastDepth.Peek() && lastDepth.Count > 1);
                         }
                     }
 

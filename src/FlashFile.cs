@@ -78,7 +78,7 @@ namespace SWFTools
             Dictionary.Reset();
             TagStats.Reset();
 
-            // The stream stays open until Close is called.
+            // The stream stays open until Close is called, or until the header fails to read.
             fs = new FileStream(this.fileName, FileMode.Open, FileAccess.Read);
 
             Settings.swfFolder = Path.GetDirectoryName(this.fileName);
@@ -88,7 +88,15 @@ namespace SWFTools
 
             Program.OutputLine("-- START OF FILE: {0} --", this.fileName);
 
-            ReadHeader();
+            try
+            {
+                ReadHeader();
+            }
+            catch
+            {
+                fs.Close();
+                throw;
+            }
 
             tagProcessor = new TagProcessor(swf, version, this.displayList, false);
         }

@@ -45,11 +45,13 @@ namespace SWFTools
 
                 if (typeFlag == 0)
                 {
-                    // The bit widths always come from styles.stylesCount, never from the second
-                    // stylesCount. Passing styles by ref lets a new-styles record replace the
-                    // table used for later lookups.
+                    // The start edges take their bit widths from styles.stylesCount; the end
+                    // edges from the second stylesCount, which is read just before them. Passing
+                    // styles by ref lets a new-styles record replace the table used for later
+                    // lookups.
+                    StylesCount bits = stylesCount ?? styles.stylesCount;
                     ShapeRecordSetup shapeRecordSetup = new ShapeRecordSetup(swf, ref styles,
-                        styles.stylesCount.fillBitsCount, styles.stylesCount.lineBitsCount, tagId);
+                        bits.fillBitsCount, bits.lineBitsCount, tagId);
 
                     // Setup records with all five flags clear mark the end of the list. The loop
                     // stops here, so the end record is the last element added.

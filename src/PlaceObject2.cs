@@ -139,8 +139,9 @@ namespace SWFTools
         Program.OutputLine("BitmapCaching    : {0}", bitmapCaching);
       }
 
-      // The actions block width follows the version: 32-bit flags and end marker from version 6,
-      // 16-bit before.
+      // The actions block width follows the version: 32-bit event flags from version 6, 16-bit
+      // before. Each clip action record is its event flags, a UI32 size and that many bytes of
+      // actions, which are read past; event flags of 0 end the block.
       if (placeHasActions)
       {
         reserved = swf.ReadUI16();
@@ -156,14 +157,23 @@ namespace SWFTools
 
         Program.OutputLine("AllFlags         : {0}", allFlags);
 
-        if (version >= 6)
+        do
         {
-          end = swf.ReadUI32();
+          if (version >= 6)
+          {
+            end = swf.ReadUI32();
+          }
+          else
+          {
+            end = swf.ReadUI16();
+          }
+
+          if (end != 0)
+          {
+            swf.ReadUI8((int)swf.ReadUI32());
+          }
         }
-        else
-        {
-          end = swf.ReadUI16();
-        }
+        while (end != 0);
 
         Program.OutputLine("End              : {0}", end);
       }

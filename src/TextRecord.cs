@@ -4,6 +4,7 @@ namespace SWFTools
 {
 	public class TextRecord
 	{
+		public bool textRecordType = false;
 		public bool hasFont = false;
 		public bool hasColor = false;
 		public bool hasMoveY = false;
@@ -19,7 +20,7 @@ namespace SWFTools
 		public TextRecord(SWFReader swf, ushort tagId, byte glyphBits, byte advanceBits)
 		{
 			swf.AlignByte();
-			swf.ReadUB(1); // must be zero
+			textRecordType = swf.ReadBit(); // 1 for a record, 0 in the end byte
 			swf.ReadUB(3); // reserved bits
 			
 			hasFont = swf.ReadBit();
@@ -27,7 +28,7 @@ namespace SWFTools
 			hasMoveY = swf.ReadBit();
 			hasMoveX = swf.ReadBit();
 
-			if (!hasFont && !hasColor && !hasMoveY && !hasMoveX)
+			if (!textRecordType)
 				return;
 
 			Program.OutputLine("-> TEXT RECORD <-");

@@ -92,9 +92,10 @@ namespace SWFTools.Tests
                 .UB(1, 1).UB(1, 1).UB(6, 4).UB(1, 1).UB(100, 8).UB(0, 8)
                 .UB(1, 1).UB(1, 1).UB(6, 4).UB(0, 1).UB(1, 1).UB(50, 8)
                 .UB(0, 6)
-                .UI8(0x00)
-                // move to 20,40; curved: control +50,-20, anchor +50,+20; down by 60
-                .UB(0, 1).UB(0x01, 5).UB(7, 5).UB(20, 7).UB(40, 7)
+                .UI8(0x20)
+                // move to 20,40 and fill 0 through the end edges' own 2 fill bits; curved:
+                // control +50,-20, anchor +50,+20; down by 60
+                .UB(0, 1).UB(0x03, 5).UB(7, 5).UB(20, 7).UB(40, 7).UB(1, 2)
                 .UB(1, 1).UB(0, 1).UB(6, 4).UB(50, 8).UB(-20, 8).UB(50, 8).UB(20, 8)
                 .UB(1, 1).UB(1, 1).UB(6, 4).UB(0, 1).UB(1, 1).UB(60, 8)
                 .UB(0, 6)
@@ -109,7 +110,7 @@ namespace SWFTools.Tests
 
             Assert.Equal(4, morphShape.shapeRecords.Count);
             Assert.Equal(4, morphShape.shapeRecordsMorph.Count);
-            Assert.Equal(0, morphShape.stylesCount.fillBitsCount);
+            Assert.Equal(2, morphShape.stylesCount.fillBitsCount);
             Assert.Equal(99, swf.ReadUI8());
             Assert.Equal(new[] {
                 "Straight 110,20>10,20 c60,20 FillStyle0 / Curved 120,40>20,40 c70,20",

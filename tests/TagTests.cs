@@ -28,6 +28,26 @@ namespace SWFTools.Tests
         }
 
         [Fact]
+        public void PlaceObject2ReadsPastEveryClipActionRecord()
+        {
+            // HasActions and HasCharacter, depth 1, character 2; reserved, all event flags, two
+            // records of event flags, size and actions, then the end flags.
+            SWFReader swf = new Bits().UI8(0x82).UI16(1).UI16(2)
+                .UI16(0).UI32(0x41)
+                .UI32(0x01).UI32(3).UI8(0x07, 0x06, 0x00)
+                .UI32(0x40).UI32(1).UI8(0x00)
+                .UI32(0)
+                .UI8(99)
+                .Reader();
+
+            PlaceObject2 placeObject = new PlaceObject2(swf, 6, TagType.PlaceObject2);
+
+            Assert.Equal(0x41ul, placeObject.allFlags);
+            Assert.Equal(0ul, placeObject.end);
+            Assert.Equal(99, swf.ReadUI8());
+        }
+
+        [Fact]
         public void TagStatsCountEveryTenBitId()
         {
             // ProcessNextTag counts a tag before it parses it, so an id of 1023 must have a slot.

@@ -21,6 +21,7 @@ namespace SWFTools.Tests
             SWFReader swf = bits.UI16(-40).UI16(300).UI16(240)
                 .UI8(2).UB(3, 4).UB(-5, 6).UB(15, 4).UB(31, 6)
                 .UI8(0x81).UI16(500).UI8(1).UB(1, 4).UB(7, 6)
+                .UI8(0x80).UI8(1).UB(2, 4).UB(9, 6)
                 .UI8(0)
                 .UI8(99)
                 .Reader();
@@ -28,7 +29,7 @@ namespace SWFTools.Tests
             DefineText text = new DefineText(swf, tagId);
 
             Assert.Same(text, Dictionary.Items[3]);
-            Assert.Equal(2, text.textRecords.Count);
+            Assert.Equal(3, text.textRecords.Count);
             TextRecord first = text.textRecords[0];
             Assert.Equal(9, first.fontId);
             Assert.Equal(new byte[] { 10, 20, 30, tagId == TagType.DefineText2 ? (byte)128 : (byte)255 },
@@ -44,6 +45,8 @@ namespace SWFTools.Tests
             Assert.Equal(500, second.moveX);
             Assert.Equal(1u, second.glyphs[0].glyphIndex);
             Assert.Equal(7, second.glyphs[0].glyphAdvance);
+            // A record with no style flags still carries glyphs; only the end byte ends the list.
+            Assert.Equal(2u, text.textRecords[2].glyphs[0].glyphIndex);
             Assert.Equal(99, swf.ReadUI8());
         }
     }
