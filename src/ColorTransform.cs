@@ -46,7 +46,7 @@ namespace SWFTools
 				this.colorRedMult = swf.ReadSB(this.colorBits);
 				this.colorGreenMult = swf.ReadSB(this.colorBits);
 				this.colorBlueMult = swf.ReadSB(this.colorBits);
-				if (tagId == 26 || tagId == 34)
+				if (tagId == TagType.PlaceObject2 || tagId == TagType.DefineButton2)
 					this.colorAlphaMult = swf.ReadSB(this.colorBits);
 			}
 			
@@ -55,7 +55,7 @@ namespace SWFTools
 				this.colorRedAdd = swf.ReadSB(this.colorBits);
 				this.colorGreenAdd = swf.ReadSB(this.colorBits);
 				this.colorBlueAdd = swf.ReadSB(this.colorBits);
-				if (tagId == 26 || tagId == 34)
+				if (tagId == TagType.PlaceObject2 || tagId == TagType.DefineButton2)
 					this.colorAlphaAdd = swf.ReadSB(this.colorBits);
 			}
 			
@@ -81,7 +81,7 @@ namespace SWFTools
 				Program.AddAttribute(ctNode, "GreenMult", this.ColorGreenMult);
 				Program.AddAttribute(ctNode, "BlueMult", this.colorBlueMult);
 				
-				if (tagId == 26 || tagId == 34)
+				if (tagId == TagType.PlaceObject2 || tagId == TagType.DefineButton2)
 					Program.AddAttribute(ctNode, "AlphaMult", this.colorAlphaMult);
 			}
 
@@ -90,7 +90,7 @@ namespace SWFTools
 				Program.AddAttribute(ctNode, "RedAdd", this.colorRedAdd);
 				Program.AddAttribute(ctNode, "GreenAdd", this.colorGreenAdd);
 				Program.AddAttribute(ctNode, "BlueAdd", this.colorBlueAdd);
-				if (tagId == 26 || tagId == 34)
+				if (tagId == TagType.PlaceObject2 || tagId == TagType.DefineButton2)
 					Program.AddAttribute(ctNode, "AlphaAdd", this.colorAlphaAdd);
 			}
 

@@ -23,7 +23,7 @@ namespace SWFTools
 		{
 			this.tagId = tagId;
 
-			if (this.tagId == 20 || this.tagId == 36)
+			if (this.tagId == TagType.DefineBitsLossless || this.tagId == TagType.DefineBitsLossless2)
 			{
 				this.DefineBitsLossless(swf, tagId, tagLength);
 			}
@@ -34,13 +34,13 @@ namespace SWFTools
 				this.characterId = swf.ReadUI16();
 				Program.OutputLine("Character Id     : {0}", this.characterId);
 				
-				if (tagId == 35)
+				if (tagId == TagType.DefineBitsJPEG3)
 				{
 					this.offsetToAlpha = swf.ReadUI32();
 					Program.OutputLine("Offset to alpha  : {0}", this.offsetToAlpha);
 				}
 	
-				if (tagId == 6)
+				if (tagId == TagType.DefineBits)
 					swf.ReadUI16();
 				
 				long jpegLength = 0, alphaLength = 0;
@@ -49,7 +49,7 @@ namespace SWFTools
 				if (remainingLength < 0 || remainingLength > int.MaxValue)
 					throw new InvalidDataException("Image data length is out of range.");
 				
-				if (tagId == 35)
+				if (tagId == TagType.DefineBitsJPEG3)
 				{
 					if (this.offsetToAlpha > remainingLength)
 						throw new InvalidDataException("Offset to alpha lies outside the tag.");
@@ -70,17 +70,17 @@ namespace SWFTools
 		{
 			MemoryStream ms = new MemoryStream();
 		
-			if (tagId == 6)
+			if (tagId == TagType.DefineBits)
 			{
 				ms.Write(new byte[2] { 0xff, 0xd8 }, 0, 2);
 				ms.Write(displayList.jpegTables, 0, displayList.jpegTables.Length);
 			}
 
-			if (tagId == 6)
+			if (tagId == TagType.DefineBits)
 			{
 				ms.Write(swf.ReadUI8((int)jpegLength), 0, (int)jpegLength);
 			}
-			else if (tagId == 21)
+			else if (tagId == TagType.DefineBitsJPEG2)
 			{
 				byte [] imageData = swf.ReadUI8((int)jpegLength);
 				ms.Write(new byte[2] { 0xff, 0xd8 }, 0, 2);
@@ -88,7 +88,7 @@ namespace SWFTools
 				ms.Write(cleanImage, 0, cleanImage.Length);
 				ms.Write(new byte[2] { 0xff, 0xd9 }, 0, 2);
 			}
-			else if (tagId == 35)
+			else if (tagId == TagType.DefineBitsJPEG3)
 			{
 				byte [] imageData = swf.ReadUI8((int)jpegLength);
 				ms.Write(new byte[2] { 0xff, 0xd8 }, 0, 2);
@@ -103,7 +103,7 @@ namespace SWFTools
 
 			string fileName = string.Format("image{0:d4}", characterId);
 			
-			if (tagId == 6 || tagId == 21)
+			if (tagId == TagType.DefineBits || tagId == TagType.DefineBitsJPEG2)
 				fileName += ".jpg";
 			else
 				fileName += ".png";
@@ -275,7 +275,7 @@ namespace SWFTools
 					this.colorTable[i].Green = (byte)iis.ReadByte();
 					this.colorTable[i].Blue = (byte)iis.ReadByte();
 
-					if (this.tagId == 36)
+					if (this.tagId == TagType.DefineBitsLossless2)
 						this.colorTable[i].Alpha = (byte)iis.ReadByte();
 					else
 						this.colorTable[i].Alpha = 255;
@@ -322,7 +322,7 @@ namespace SWFTools
 					}
 					else if (this.bitmapFormat == 5) // 24-bit colorRGB
 					{
-						if (tagId == 36)
+						if (tagId == TagType.DefineBitsLossless2)
 							mappedColor.Alpha = (byte)iis.ReadByte();
 						else
 						{

@@ -32,9 +32,9 @@ namespace SWFTools
 
       Program.OutputLine("Button ID    : {0}", buttonId);
 
-      // Tag 34 adds a 7-bit reserved field, the track-as-menu bit and a 16-bit action offset
-      // before the records.
-      if (tagId == 34)
+      // DefineButton2 adds a 7-bit reserved field, the track-as-menu bit and a 16-bit action
+      // offset before the records.
+      if (tagId == TagType.DefineButton2)
       {
         swf.ReadUB(7);
         trackAsMenu = swf.ReadBit();

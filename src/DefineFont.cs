@@ -44,7 +44,7 @@ namespace SWFTools
 
       int offsetTableStart = 0;
 
-      if (tagId == 48 || tagId == 75)
+      if (tagId == TagType.DefineFont2 || tagId == TagType.DefineFont3)
       {
         hasLayout = swf.ReadBit();
 
@@ -128,7 +128,7 @@ namespace SWFTools
         Program.OutputLine("  Offset[{0}] : {1}", i, offsetTable[i]);
       }
 
-      if (tagId == 48 || tagId == 75)
+      if (tagId == TagType.DefineFont2 || tagId == TagType.DefineFont3)
       {
         if (wideOffsets)
         {
@@ -156,7 +156,7 @@ namespace SWFTools
         ShapeTools.CreateFigures(shape.lines, shape.figures);
       }
 
-      if (tagId == 48 || tagId == 75)
+      if (tagId == TagType.DefineFont2 || tagId == TagType.DefineFont3)
       {
         map = new ushort[glyphCount];
 

@@ -43,7 +43,7 @@ namespace SWFTools
       do
       {
         tagId = tagProcessor.ProcessNextTag(true, false);
-      } while (tagId != 0);
+      } while (tagId != TagType.End);
 
       // Registered only after all nested tags are parsed.
       Dictionary.AddCharacter(id, this);

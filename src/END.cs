@@ -7,7 +7,7 @@ namespace SWFTools
     {
         public End()
         {
-            tagId = 0;
+            tagId = TagType.End;
         }
 
         public override void Execute(DisplayList displayList)

@@ -24,44 +24,45 @@ namespace SWFTools
 			this.type = swf.ReadUI8();
 			switch (this.type)
 			{
-				case 0x00: // solid fill
+				case FillStyleType.Solid:
 					Program.OutputLine("Fill type   : Solid");
-					if (tagId == 46) // A DefineMorphShape tag
+					if (tagId == TagType.DefineMorphShape)
 					{
 						this.color = new RGBA(swf, tagId, true);
 						this.colorMorph = new RGBA(swf, tagId, true);
 					}
 					else
-						if (tagId == 32 || tagId == 83) // A DefineShape3 or DefineShape4 tag
+						if (tagId == TagType.DefineShape3 || tagId == TagType.DefineShape4)
 							this.color = new RGBA(swf, tagId, true);
 						else
 							this.color = new RGBA(swf, tagId, false);
 					break;
-				case 0x10: // gradient fill (linear)
-				case 0x12: // gradient fill (radial)
-				case 0x13: // gradient fill (focal radial)
-					Program.OutputLine("Fill type   : {0} gradient", type == 0x10 ? "Linear" : type == 0x12 ? "Radial" : "Focal radial");
+				case FillStyleType.LinearGradient:
+				case FillStyleType.RadialGradient:
+				case FillStyleType.FocalRadialGradient:
+					Program.OutputLine("Fill type   : {0} gradient", type == FillStyleType.LinearGradient ? "Linear" :
+						type == FillStyleType.RadialGradient ? "Radial" : "Focal radial");
 					gradientMatrix = new Matrix(swf);
-					if (tagId == 46)
+					if (tagId == TagType.DefineMorphShape)
 						this.gradientMatrixMorph = new Matrix(swf);
 					this.gradient = new Gradient(swf, this.type, tagId);
 					break;
-				case 0x40: // tiled bitmap fill
-				case 0x41: // clipped bitmap fill
-				case 0x42: // tiled bitmap fill, smoothed colour
-				case 0x43: // clipped bitmap fill, smoothed colour
+				case FillStyleType.RepeatedBit:
+				case FillStyleType.ClippedBit:
+				case FillStyleType.NonSmoothedRepeatedBit:
+				case FillStyleType.NonSmoothedClippedBit:
 					switch (this.type)
 					{
-						case 0x40:
+						case FillStyleType.RepeatedBit:
 							Program.OutputLine("Fill type   : Repeating bitmap fill");
 							break;
-						case 0x41:
+						case FillStyleType.ClippedBit:
 							Program.OutputLine("Fill type   : Clipped bitmap fill");
 							break;
-						case 0x42:
+						case FillStyleType.NonSmoothedRepeatedBit:
 							Program.OutputLine("Fill type   : Non-smoothed repeating bitmap");
 							break;
-						case 0x43:
+						case FillStyleType.NonSmoothedClippedBit:
 							Program.OutputLine("Fill type   : Non-smoothed clipped bitmap");
 							break;
 					}
@@ -70,7 +71,7 @@ namespace SWFTools
 					
 					this.bitmapMatrix = new Matrix(swf);
 					
-					if (tagId == 46)
+					if (tagId == TagType.DefineMorphShape)
 						this.bitmapMatrixMorph = new Matrix(swf);
 					
 					break;

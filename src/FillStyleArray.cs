@@ -9,11 +9,11 @@ namespace SWFTools
 
         public FillStyleArray(SWFReader swf, ushort tagId)
         {
-            // A count byte of 0xff means a 16-bit count follows, except in tag 2, where 0xff is
-            // taken literally.
+            // A count byte of 0xff means a 16-bit count follows, except in DefineShape, where 0xff
+            // is taken literally.
             count = (ushort)swf.ReadUI8();
 
-            if (tagId != 2)
+            if (tagId != TagType.DefineShape)
             {
                 if (count == 0xff)
                 {

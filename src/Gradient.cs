@@ -33,7 +33,7 @@ namespace SWFTools
       }
 
       // A focal radial gradient ends with its focal point, 8.8 fixed point from -1 to 1.
-      if (type == 0x13)
+      if (type == FillStyleType.FocalRadialGradient)
       {
         focalPoint = swf.ReadSI16() / 256f;
 
@@ -55,15 +55,15 @@ namespace SWFTools
     {
       GradientBrush gradientBrush = null;
 
-      // Only types 16, 18 and 19 give a brush; any other type returns null.
+      // Only gradient fill types give a brush; any other type returns null.
       switch (type)
       {
-        case 16:
+        case FillStyleType.LinearGradient:
           gradientBrush = GetLinearGradientAsWpf(colorTransform, isMorphed, morphPosition);
           break;
 
-        case 18:
-        case 19:
+        case FillStyleType.RadialGradient:
+        case FillStyleType.FocalRadialGradient:
           gradientBrush = GetRadialGradientAsWpf(colorTransform, isMorphed, morphPosition);
           break;
       }

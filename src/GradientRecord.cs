@@ -17,8 +17,8 @@ namespace SWFTools
 
             Program.OutputLine("Position    : {0}", position);
 
-            // Tags 2 and 22 store RGB, while every other tag stores RGBA.
-            if (tagId == 2 || tagId == 22)
+            // DefineShape and DefineShape2 store RGB, while every other tag stores RGBA.
+            if (tagId == TagType.DefineShape || tagId == TagType.DefineShape2)
             {
                 color = new RGBA(swf, tagId, false);
             }
@@ -27,7 +27,7 @@ namespace SWFTools
                 color = new RGBA(swf, tagId, true);
             }
 
-            if (tagId == 46 || tagId == 84)
+            if (tagId == TagType.DefineMorphShape || tagId == TagType.DefineMorphShape2)
             {
                 positionMorph = (byte)swf.ReadUI8();
                 Program.OutputLine("Morph Positn: {0}", positionMorph);

@@ -27,7 +27,7 @@ namespace SWFTools
 
             Program.OutputLine("Line width  : {0}", width);
 
-            if (tagId == 46)
+            if (tagId == TagType.DefineMorphShape)
             {
                 widthMorph = swf.ReadUI16();
                 Program.OutputLine("Width morph : {0}", widthMorph);
@@ -35,11 +35,11 @@ namespace SWFTools
                 color = new RGBA(swf, tagId, true);
                 colorMorph = new RGBA(swf, tagId, true);
             }
-            else if (tagId == 32)
+            else if (tagId == TagType.DefineShape3)
             {
                 color = new RGBA(swf, tagId, true);
             }
-            else if (tagId == 83)
+            else if (tagId == TagType.DefineShape4)
             {
                 startCapStyle = (byte)swf.ReadUB(2);
                 joinStyle = (byte)swf.ReadUB(2);

@@ -7,7 +7,7 @@ namespace SWFTools
     {
         public ShowFrame()
         {
-            tagId = 1;
+            tagId = TagType.ShowFrame;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace SWFTools
             do
             {
                 tagId = ProcessNextTag(read, execute);
-                if (read && tagId == 0)
+                if (read && tagId == TagType.End)
                 {
                     break;
                 }

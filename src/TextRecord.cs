@@ -45,7 +45,7 @@ namespace SWFTools
 
 			if (hasColor)
 			{
-				if (tagId == 11)
+				if (tagId == TagType.DefineText)
 					color = new RGBA(swf, tagId, false);
 				else
 					color = new RGBA(swf, tagId, true);
