@@ -345,7 +345,7 @@ namespace SWFTools
 			
 			iis.Close();
 			
-			BitmapSource bs = BitmapSource.Create((int)this.bitmapWidth, (int)this.bitmapHeight, 96, 96, PixelFormats.Bgra32, null, data, this.bitmapWidth * 4);
+			BitmapSource bs = BitmapSource.Create(this.bitmapWidth, this.bitmapHeight, 96, 96, PixelFormats.Bgra32, null, data, this.bitmapWidth * 4);
 			
 			MemoryStream ms2 = new MemoryStream();
 			PngBitmapEncoder pbe = new PngBitmapEncoder();

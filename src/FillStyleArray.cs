@@ -11,7 +11,7 @@ namespace SWFTools
         {
             // A count byte of 0xff means a 16-bit count follows, except in DefineShape, where 0xff
             // is taken literally.
-            count = (ushort)swf.ReadUI8();
+            count = swf.ReadUI8();
 
             if (tagId != TagType.DefineShape)
             {

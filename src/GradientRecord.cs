@@ -13,7 +13,7 @@ namespace SWFTools
 
         public GradientRecord(SWFReader swf, ushort tagId)
         {
-            position = (byte)swf.ReadUI8();
+            position = swf.ReadUI8();
 
             Program.OutputLine("Position    : {0}", position);
 
@@ -29,7 +29,7 @@ namespace SWFTools
 
             if (tagId == TagType.DefineMorphShape || tagId == TagType.DefineMorphShape2)
             {
-                positionMorph = (byte)swf.ReadUI8();
+                positionMorph = swf.ReadUI8();
                 Program.OutputLine("Morph Positn: {0}", positionMorph);
 
                 colorMorph = new RGBA(swf, tagId, true);
@@ -40,10 +40,10 @@ namespace SWFTools
         {
             RGBA morphColor = new RGBA();
 
-            morphColor.Red = (byte)((int)color.Red + ((int)colorMorph.Red - (int)color.Red) * morphPosition / 65535);
-            morphColor.Green = (byte)((int)color.Green + ((int)colorMorph.Green - (int)color.Green) * morphPosition / 65535);
-            morphColor.Blue = (byte)((int)color.Blue + ((int)colorMorph.Blue - (int)color.Blue) * morphPosition / 65535);
-            morphColor.Alpha = (byte)((int)color.Alpha + ((int)colorMorph.Alpha - (int)color.Alpha) * morphPosition / 65535);
+            morphColor.Red = (byte)(color.Red + (colorMorph.Red - color.Red) * morphPosition / 65535);
+            morphColor.Green = (byte)(color.Green + (colorMorph.Green - color.Green) * morphPosition / 65535);
+            morphColor.Blue = (byte)(color.Blue + (colorMorph.Blue - color.Blue) * morphPosition / 65535);
+            morphColor.Alpha = (byte)(color.Alpha + (colorMorph.Alpha - color.Alpha) * morphPosition / 65535);
 
             return morphColor;
         }
@@ -53,7 +53,7 @@ namespace SWFTools
         /// </summary>
         public byte GetMorphPosition(ushort morphPosition)
         {
-            return (byte)((int)position + ((int)positionMorph - (int)position) * morphPosition / 65535);
+            return (byte)(position + (positionMorph - position) * morphPosition / 65535);
         }
     }
 }

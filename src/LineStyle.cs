@@ -95,10 +95,10 @@ namespace SWFTools
 
             // colorMorph is set only by tag 46, so a line style from any other tag has no end
             // colour to blend.
-            morphColor.Red = (byte)((int)color.Red + ((int)colorMorph.Red - (int)color.Red) * morphPosition / 65535);
-            morphColor.Green = (byte)((int)color.Green + ((int)colorMorph.Green - (int)color.Green) * morphPosition / 65535);
-            morphColor.Blue = (byte)((int)color.Blue + ((int)colorMorph.Blue - (int)color.Blue) * morphPosition / 65535);
-            morphColor.Alpha = (byte)((int)color.Alpha + ((int)colorMorph.Alpha - (int)color.Alpha) * morphPosition / 65535);
+            morphColor.Red = (byte)(color.Red + (colorMorph.Red - color.Red) * morphPosition / 65535);
+            morphColor.Green = (byte)(color.Green + (colorMorph.Green - color.Green) * morphPosition / 65535);
+            morphColor.Blue = (byte)(color.Blue + (colorMorph.Blue - color.Blue) * morphPosition / 65535);
+            morphColor.Alpha = (byte)(color.Alpha + (colorMorph.Alpha - color.Alpha) * morphPosition / 65535);
 
             return morphColor;
         }
@@ -108,7 +108,7 @@ namespace SWFTools
         /// </summary>
         public ushort GetMorphWidth(ushort morphPosition)
         {
-            return (ushort)((int)width + ((int)widthMorph - (int)width) * morphPosition / 65535);
+            return (ushort)(width + (widthMorph - width) * morphPosition / 65535);
         }
     }
 }

@@ -91,13 +91,13 @@ namespace SWFTools
       if (colorTransform != null)
       {
         color.R = (byte)Math.Max(0,
-          Math.Min(((int)color.R * colorTransform.ColorRedMult / 0x100) + colorTransform.ColorRedAdd, 0xFF));
+          Math.Min((color.R * colorTransform.ColorRedMult / 0x100) + colorTransform.ColorRedAdd, 0xFF));
         color.G = (byte)Math.Max(0,
-          Math.Min(((int)color.G * colorTransform.ColorGreenMult / 0x100) + colorTransform.ColorGreenAdd, 0xFF));
+          Math.Min((color.G * colorTransform.ColorGreenMult / 0x100) + colorTransform.ColorGreenAdd, 0xFF));
         color.B = (byte)Math.Max(0,
-          Math.Min(((int)color.B * colorTransform.ColorBlueMult / 0x100) + colorTransform.ColorBlueAdd, 0xFF));
+          Math.Min((color.B * colorTransform.ColorBlueMult / 0x100) + colorTransform.ColorBlueAdd, 0xFF));
         color.A = (byte)Math.Max(0,
-          Math.Min(((int)color.A * colorTransform.ColorAlphaMult / 0x100) + colorTransform.ColorAlphaAdd, 0xFF));
+          Math.Min((color.A * colorTransform.ColorAlphaMult / 0x100) + colorTransform.ColorAlphaAdd, 0xFF));
       }
 
       return color;
