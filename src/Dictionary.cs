@@ -24,37 +24,37 @@ namespace SWFTools
 		public static System.Windows.ResourceDictionary GetWpfResourceDictionary()
 		{
 			ResourceDictionary rDictionary = new ResourceDictionary();
-			Canvas sprite = null;
+			Canvas characterCanvas = null;
 			Tag tag;
 			
 			foreach (ushort characterId in SWFTools.Dictionary.Items.Keys)
 			{
 				tag = SWFTools.Dictionary.Items[characterId];
 				
-				sprite = new Canvas();
+				characterCanvas = new Canvas();
 				
 				if (tag.GetType() == typeof(SWFTools.DefineShape))
 				{
 					DefineShape shape = tag as DefineShape;
-					shape.GetWpfPaths(sprite.Children, null, 0, false);
+					shape.GetWpfPaths(characterCanvas.Children, null, 0, false);
 				}
 				else if (tag.GetType() == typeof(SWFTools.DefineText))
 				{
 					DefineText text = tag as DefineText;
-					text.GetWpfPaths(sprite.Children, null, false);
+					text.GetWpfPaths(characterCanvas.Children, null, false);
 				}
 				else if (tag.GetType() == typeof(SWFTools.DefineSprite))
 				{
-					DefineSprite sprite2 = tag as DefineSprite;
-					sprite2.GetWpfPaths(sprite.Children, null, false);
+					DefineSprite sprite = tag as DefineSprite;
+					sprite.GetWpfPaths(characterCanvas.Children, null, false);
 				}
 				else if (tag.GetType() == typeof(SWFTools.DefineButton))
 				{
 					DefineButton button = tag as DefineButton;
-					button.GetWpfPaths(sprite.Children, null, false);
+					button.GetWpfPaths(characterCanvas.Children, null, false);
 				}
 
-				rDictionary.Add("Character" + characterId.ToString(), sprite);
+				rDictionary.Add("Character" + characterId.ToString(), characterCanvas);
 			}
 			
 			return rDictionary;

@@ -304,14 +304,14 @@ namespace SWFTools
                     {
                         DefineSprite ds = Dictionary.Items[di.Id] as DefineSprite;
 
-                        GeometryGroup text = ds.GetWpfClip();
+                        GeometryGroup sprite = ds.GetWpfClip();
 
                         if (di.Matrix != null && !di.Matrix.IsIdentity)
                         {
-                            text.Transform = di.Matrix.ConvertToWpf(false, 0);
+                            sprite.Transform = di.Matrix.ConvertToWpf(false, 0);
                         }
 
-                        gg.Children.Add(text);
+                        gg.Children.Add(sprite);
                     }
                 }
             }
